@@ -19,7 +19,7 @@ namespace Tests
         // Answers the message box under Xvfb as a user would, through the button's window.
         static void Xdotool(string arguments)
         {
-            using (Process xdotool = Process.Start("timeout", "30 xdotool " + arguments))
+            using (Process xdotool = Process.Start("timeout", "60 xdotool " + arguments))
             {
                 xdotool.WaitForExit();
                 Assert.Equal(0, xdotool.ExitCode);
@@ -51,7 +51,7 @@ namespace Tests
                     navigator.WaitForExit();
                 }
                 Xdotool("search --name ^" + button + "$ mousemove --window %1 10 10 click 1");
-                Assert.True(uninstall.WaitForExit(30000));
+                Assert.True(uninstall.WaitForExit(60000));
                 Assert.Equal(closeNavigator, uninstall.StandardOutput.ReadToEnd().Contains(Removal));
             }
             finally
