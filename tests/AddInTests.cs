@@ -64,6 +64,7 @@ namespace Tests
             foreach (Process navigator in started)
             {
                 navigator.Kill();
+                navigator.WaitForExit();
             }
             Assert.Single(started);
         }
@@ -82,6 +83,7 @@ namespace Tests
             finally
             {
                 navigator.Kill();
+                navigator.WaitForExit();
             }
         }
 
@@ -122,6 +124,7 @@ namespace Tests
             finally
             {
                 navigator.Kill();
+                navigator.WaitForExit();
             }
         }
     }
