@@ -85,13 +85,15 @@ namespace InstantNavigator_for_OneNote___Tool_Button
 
         private String getHotKeyLetter()
         {
-            // Throws if the prop path is null or the file does not exist. The reader is not closed
-            // if ReadLine throws.
+            // Throws if the prop path is null or the file does not exist, or if the file is empty;
+            // once the file is open, the reader is closed either way.
             FileStream fileStream = new FileStream(getPropFilePath(), FileMode.Open, FileAccess.Read);
-            StreamReader sr = new StreamReader(fileStream);
-            String hotKey = sr.ReadLine().Trim();
-            sr.Close();
-            return hotKey;
+            using (StreamReader sr = new StreamReader(fileStream))
+            {
+                String hotKey = sr.ReadLine().Trim();
+                sr.Close();
+                return hotKey;
+            }
         }
 
         public void activateInstantNavigator(String arg)

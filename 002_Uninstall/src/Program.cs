@@ -42,6 +42,8 @@ namespace Uninstall
                 // /x asks Windows Installer to remove the product that has this product code.
                 p.StartInfo.Arguments = " /x " + guid;
                 p.Start();
+                // The product is removed once, whatever arguments the uninstaller was given.
+                break;
             }
         }
     }
