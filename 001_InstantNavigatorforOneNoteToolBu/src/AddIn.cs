@@ -91,7 +91,6 @@ namespace InstantNavigator_for_OneNote___Tool_Button
             using (StreamReader sr = new StreamReader(fileStream))
             {
                 String hotKey = sr.ReadLine().Trim();
-                sr.Close();
                 return hotKey;
             }
         }
