@@ -90,8 +90,7 @@ namespace InstantNavigator_for_OneNote___Tool_Button
             FileStream fileStream = new FileStream(getPropFilePath(), FileMode.Open, FileAccess.Read);
             using (StreamReader sr = new StreamReader(fileStream))
             {
-                String hotKey = sr.ReadLine().Trim();
-                return hotKey;
+                return sr.ReadLine().Trim();
             }
         }
 
@@ -130,7 +129,7 @@ namespace InstantNavigator_for_OneNote___Tool_Button
                     // Only the first character of the prop file's first line is used, and the
                     // character code is passed directly as the virtual key. An empty line throws
                     // here.
-                    char letter = getHotKeyLetter().ToCharArray()[0];
+                    char letter = getHotKeyLetter()[0];
 
                     // The letter and WIN keys are released first, so a key already held down
                     // cannot merge with the simulated press. Then WIN goes down, the letter is
